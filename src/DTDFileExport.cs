@@ -240,13 +240,12 @@ namespace DalleRex.DTDFormat
 
                             dataToExport = lf.GetNextReading(out dbVal, out dt, info.FinishTime);
                         }
-                        // Counted before the rename, so the count also rises when File.Move fails.
-                        info.SuccessfulExportCount++;
                         // The writer must be disposed before the move so the temporary file is
                         // flushed and released; the later Close on the already disposed writer has
                         // no further effect.
                         writer.Dispose();
                         File.Move(tempFile, filename);
+                        info.SuccessfulExportCount++;
                     }
                     catch
                     {
