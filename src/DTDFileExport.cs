@@ -249,7 +249,11 @@ namespace DalleRex.DTDFormat
                     }
                     catch
                     {
-
+                        // A failed write or rename leaves no partial temporary file, and its error
+                        // goes to the caller.
+                        writer.Close();
+                        File.Delete(tempFile);
+                        throw;
                     }
                     finally
                     {

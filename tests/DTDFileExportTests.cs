@@ -86,10 +86,11 @@ namespace DalleRex.DTDFormat.Tests
         }
 
         [Fact]
-        public void TreeExportDoesNotCountAFileWhoseRenameFails()
+        public void TreeExportReportsAFailedRenameAndLeavesNoTemporaryFile()
         {
             Directory.CreateDirectory(Path.Combine(m_strFolder, "NorthTankLevelL1.txt"));
-            Assert.Equal(1, ExportTree());
+            Assert.Throws<IOException>(() => ExportTree());
+            Assert.Single(Directory.GetFileSystemEntries(m_strFolder));
         }
 
         [Fact]
