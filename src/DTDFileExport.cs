@@ -46,7 +46,7 @@ namespace DalleRex.DTDFormat
 
         string[] IPlugInFileFormat.FileExtensions
         {
-            get { return new string[] { ".txt" }; }
+            get { return new string[] { m_strExtension }; }
         }
 
         string IPlugInFileFormat.FileTypeDescription
@@ -214,7 +214,7 @@ namespace DalleRex.DTDFormat
             {
                 // Writing goes to a .tmp file that is renamed only once complete, so the .txt name
                 // appears only after all readings are written.
-                string tempFile = filename.Replace(".txt", ".tmp");
+                string tempFile = filename.Replace(m_strExtension, ".tmp");
                 using (FileStream fs = new FileStream(tempFile, FileMode.Create))
                 {
                     StreamWriter writer = null;
